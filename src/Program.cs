@@ -27,8 +27,9 @@ namespace MarkDownTools
                 string content = File.ReadAllText(mdFile);
 
                 // Regex 匹配模式和替换
-                string pattern = @"\d{4}-\d{2}-\d{2}\.assets";
-                // Links like "2023-01-05.assets/pic.png" become "./pic.png", which only resolves
+                string pattern = @"\d{4}-\d{2}-\d{2}\.assets|" + Regex.Escape(Path.GetFileNameWithoutExtension(mdFile)) + @"\.assets";
+                // Links like "2023-01-05.assets/pic.png" or, in notes.md, "notes.assets/pic.png"
+                // become "./pic.png", which only resolves
                 // because CopyImg puts the images in the same subfolder as the rewritten document.
                 string newString = @".";
 

@@ -37,11 +37,14 @@ namespace MarkDownTools.Tests
             string folder = NewFolder();
             File.WriteAllText(Path.Combine(folder, "2023-01-05.md"),
                 "![a](2023-01-05.assets/pic.png)\n![b](img/other.png)\n");
+            File.WriteAllText(Path.Combine(folder, "notes.md"), "![c](notes.assets/pic.png)\n");
 
             Run(folder);
 
             Assert.Equal("![a](./pic.png)\n![b](img/other.png)\n",
                 File.ReadAllText(Path.Combine(folder, "out", "2023-01-05", "2023-01-05.md")));
+            Assert.Equal("![c](./pic.png)\n",
+                File.ReadAllText(Path.Combine(folder, "out", "notes", "notes.md")));
         }
 
         [Fact]
