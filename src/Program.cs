@@ -17,12 +17,12 @@ namespace MarkDownTools
             if (!Directory.Exists(outputFolder)) Directory.CreateDirectory(outputFolder);
             foreach (var mdFile in mdFiles)
             {
-                string fileName = Path.Combine(outputFolder, Path.GetFileNameWithoutExtension(mdFile));
-                if (!Directory.Exists(fileName))
+                string documentFolder = Path.Combine(outputFolder, Path.GetFileNameWithoutExtension(mdFile));
+                if (!Directory.Exists(documentFolder))
                 {
-                    Directory.CreateDirectory(fileName);
+                    Directory.CreateDirectory(documentFolder);
                 }
-                string assetsPath = Path.Combine(fileName, Path.GetFileName(mdFile));
+                string outputFile = Path.Combine(documentFolder, Path.GetFileName(mdFile));
                 Console.WriteLine("处理文件: " + mdFile);
                 string content = File.ReadAllText(mdFile);
 
@@ -37,7 +37,7 @@ namespace MarkDownTools
                 string newContent = Regex.Replace(content, pattern, newString);
 
                 // 保存更新后的内容到一个新的 .md 文件
-                File.WriteAllText(assetsPath, newContent);
+                File.WriteAllText(outputFile, newContent);
             }
             Console.WriteLine("处理markdown完成！");
             CopyImg();
